@@ -661,7 +661,7 @@ namespace SupremaDeviceConnector
 
                     for (int index = 0; index < numUsers; index++)
                     {
-                        user[index] = (BSSDK.BSUserHdrEx)Marshal.PtrToStructure(new IntPtr(ptr.ToInt32() + (index * Marshal.SizeOf(typeof(BSSDK.BSUserHdrEx)))), typeof(BSSDK.BSUserHdrEx));
+                        user[index] = (BSSDK.BSUserHdrEx)Marshal.PtrToStructure(new IntPtr(ptr.ToInt64() + (index * Marshal.SizeOf(typeof(BSSDK.BSUserHdrEx)))), typeof(BSSDK.BSUserHdrEx));
                         dtFingerTable = GetUserTemplates(user[index].ID, user[index].numOfFinger);
 
                         int privilege = 0;
@@ -924,7 +924,7 @@ namespace SupremaDeviceConnector
 
                     do
                     {
-                        IntPtr readPtr = new IntPtr(logRecords.ToInt32() + totalRead * Marshal.SizeOf(typeof(BSSDK.BSLogRecord)));
+                        IntPtr readPtr = new IntPtr(logRecords.ToInt64() + totalRead * Marshal.SizeOf(typeof(BSSDK.BSLogRecord)));
                         if (totalRead == 0)
                         {
                             result = BSSDK.BS_ReadLog(_handle, 0, 0, ref numRead, readPtr);
@@ -946,7 +946,7 @@ namespace SupremaDeviceConnector
 
                     for (int i = 0; i < totalRead; i++)
                     {
-                        BSSDK.BSLogRecord log = (BSSDK.BSLogRecord)Marshal.PtrToStructure(new IntPtr(logRecords.ToInt32() + i * Marshal.SizeOf(typeof(BSSDK.BSLogRecord))), typeof(BSSDK.BSLogRecord));
+                        BSSDK.BSLogRecord log = (BSSDK.BSLogRecord)Marshal.PtrToStructure(new IntPtr(logRecords.ToInt64() + i * Marshal.SizeOf(typeof(BSSDK.BSLogRecord))), typeof(BSSDK.BSLogRecord));
 
                         if (log.userID > 0 && log.userID < 2147483647)
                         {
