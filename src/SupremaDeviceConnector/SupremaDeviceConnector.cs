@@ -666,11 +666,11 @@ namespace SupremaDeviceConnector
 
                         int privilege = 0;
 
-                        if (user[index].securityLevel == 241)
+                        if (user[index].adminLevel == 241)
                         {
                             privilege = 0;
                         }
-                        else if (user[index].securityLevel == 240)
+                        else if (user[index].adminLevel == 240)
                         {
                             privilege = 1;
                         }
@@ -862,7 +862,9 @@ namespace SupremaDeviceConnector
                     IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(BSSDK.BSSysInfoConfig)));
                     BSSDK.BSSysInfoConfig sys = new BSSDK.BSSysInfoConfig();
 
+                    BSSDK.BS_ReadSysInfoConfig(_handle, ptr);
                     sys = (BSSDK.BSSysInfoConfig)Marshal.PtrToStructure(ptr, typeof(BSSDK.BSSysInfoConfig));
+                    firmwareVersion = System.Text.Encoding.ASCII.GetString(sys.firmwareVersion).TrimEnd('\0');
                     Marshal.FreeHGlobal(ptr);
 
                     return firmwareVersion;
