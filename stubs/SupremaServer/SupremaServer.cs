@@ -9,6 +9,7 @@ namespace SupremaServer
 {
     public class SupremaServer
     {
+        private const int TEMPLATE_SIZE = 384;
         private const int FINGER_SIZE = 768;
 
         public bool startServer { get; private set; }
@@ -92,7 +93,7 @@ namespace SupremaServer
             {
                 deviceTime = deviceTime.AddHours(timeZoneGMT);
             }
-            terminal.Clock = (int)((deviceTime.Ticks - new DateTime(1970, 1, 1).Ticks) / TimeSpan.TicksPerSecond);
+            terminal.Clock = (int)Terminal.Seconds(deviceTime);
             return true;
         }
 
@@ -132,7 +133,7 @@ namespace SupremaServer
             {
                 byte[] scan = terminal.TakeFinger();
                 if (scan == null) return null;
-                Array.Copy(scan, 0, templates, i * scan.Length, scan.Length);
+                Array.Copy(scan, 0, templates, i * TEMPLATE_SIZE, TEMPLATE_SIZE);
             }
             return templates;
         }

@@ -72,13 +72,16 @@ namespace SupremaServer
         /// </summary>
         public int Clock
         {
-            get { return (int)(LocalSeconds() + _clockOffset); }
-            set { _clockOffset = value - LocalSeconds(); }
+            get { return (int)(Seconds(DateTime.Now) + _clockOffset); }
+            set { _clockOffset = value - Seconds(DateTime.Now); }
         }
 
-        private static long LocalSeconds()
+        /// <summary>
+        /// Seconds since 1970 of a local time, as the terminal counts them
+        /// </summary>
+        public static long Seconds(DateTime time)
         {
-            return (DateTime.Now.Ticks - new DateTime(1970, 1, 1).Ticks) / TimeSpan.TicksPerSecond;
+            return (time.Ticks - new DateTime(1970, 1, 1).Ticks) / TimeSpan.TicksPerSecond;
         }
 
         #region person at the terminal

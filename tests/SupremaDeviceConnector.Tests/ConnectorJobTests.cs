@@ -52,7 +52,7 @@ namespace SupremaDeviceConnector.Tests
         [Fact]
         public void MovementsComeBackUntilCleared()
         {
-            _terminal.Clock = (int)Terminals.Seconds(Terminals.At(8, 0));
+            _terminal.Clock = (int)Terminal.Seconds(Terminals.At(8, 0));
             _terminal.Punch(1, 1);
             _terminal.Punch(0, 2);
             _terminal.Punch(2, 3);
@@ -75,9 +75,9 @@ namespace SupremaDeviceConnector.Tests
         public void TimeFirmwareAndDoorReachTheTerminal()
         {
             Assert.True(_connector.SetDeviceTime(2));
-            Assert.InRange(_terminal.Clock - Terminals.Seconds(DateTime.Now.AddHours(2)), -5, 5);
+            Assert.InRange(_terminal.Clock - Terminal.Seconds(DateTime.Now.AddHours(2)), -5, 5);
             Assert.True(_connector.SetDeviceTime(-99));
-            Assert.InRange(_terminal.Clock - Terminals.Seconds(DateTime.Now), -5, 5);
+            Assert.InRange(_terminal.Clock - Terminal.Seconds(DateTime.Now), -5, 5);
             Assert.Equal(Terminals.Firmware, _connector.FirmwareVersion());
 
             Assert.True(_connector.UnlockDoor(300, 1));

@@ -58,11 +58,6 @@ namespace SupremaDeviceConnector.Tests
             return Enumerable.Repeat(value, 384).ToArray();
         }
 
-        public static long Seconds(DateTime time)
-        {
-            return (long)(time - new DateTime(1970, 1, 1)).TotalSeconds;
-        }
-
         public static DateTime At(int hour, int minute)
         {
             return new DateTime(2026, 3, 2, hour, minute, 0);
