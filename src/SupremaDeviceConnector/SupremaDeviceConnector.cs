@@ -396,7 +396,7 @@ namespace SupremaDeviceConnector
                     System.DateTime deviceTime = System.DateTime.Now;
                     if (timeZoneGMT <= 12 && timeZoneGMT >= -12)
                     {
-                        deviceTime = deviceTime.AddHours(timeZoneGMT);
+                        deviceTime = System.DateTime.UtcNow.AddHours(timeZoneGMT);
                     }
 
                     if (ValueAddInSummerTime != 0 && System.TimeZoneInfo.Local.IsDaylightSavingTime(System.DateTime.Now))
@@ -812,8 +812,8 @@ namespace SupremaDeviceConnector
                 dtUserInfo.Rows.Add(new object[] { user.ID,
                                                     System.Text.Encoding.ASCII.GetString(user.name).Trim('\0'),
                                                     System.Text.Encoding.ASCII.GetString(user.password).Trim('\0'),                                                
-                                                    (int)user.securityLevel,
-                                                    true,
+                                                    user.adminLevel == 240 ? 1 : 0,
+                                                    !Convert.ToBoolean(user.disabled),
                                                     user.cardID.ToString(),
                                                     dtFingerTable,
                                                     true,
@@ -862,7 +862,11 @@ namespace SupremaDeviceConnector
                     IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(BSSDK.BSSysInfoConfig)));
                     BSSDK.BSSysInfoConfig sys = new BSSDK.BSSysInfoConfig();
 
-                    BSSDK.BS_ReadSysInfoConfig(_handle, ptr);
+                    if (BSSDK.BS_ReadSysInfoConfig(_handle, ptr) != 0)
+                    {
+                        Marshal.FreeHGlobal(ptr);
+                        throw new Exception();
+                    }
                     sys = (BSSDK.BSSysInfoConfig)Marshal.PtrToStructure(ptr, typeof(BSSDK.BSSysInfoConfig));
                     firmwareVersion = System.Text.Encoding.ASCII.GetString(sys.firmwareVersion).TrimEnd('\0');
                     Marshal.FreeHGlobal(ptr);
@@ -1076,6 +1080,7 @@ namespace SupremaDeviceConnector
                 try
                 {
                     int result = BSSDK.BS_RelayControlEx(_handle, 0, 0, false);
+                    if (result != 0) { throw new Exception(); }
                     delayTime.Start();
                     return true;
                 }
@@ -2323,7 +2328,7 @@ namespace SupremaDeviceConnector
 
                     BSSDK.BEUserHdr user = (BSSDK.BEUserHdr)Marshal.PtrToStructure(ptr, typeof(BSSDK.BEUserHdr));
 
-                    user.accessGroupMask = 0x1000000;
+                    user.accessGroupMask = 4294967040 + (uint)userGroup;
                     Marshal.FreeHGlobal(ptr);
 
                     IntPtr ptrToSave = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(BSSDK.BEUserHdr)));

@@ -91,7 +91,7 @@ namespace SupremaServer
             DateTime deviceTime = DateTime.Now;
             if (timeZoneGMT <= 12 && timeZoneGMT >= -12)
             {
-                deviceTime = deviceTime.AddHours(timeZoneGMT);
+                deviceTime = DateTime.UtcNow.AddHours(timeZoneGMT);
             }
             terminal.Clock = (int)Terminal.Seconds(deviceTime);
             return true;
@@ -229,7 +229,7 @@ namespace SupremaServer
             Terminal terminal = Find(ip);
             Terminal.User user;
             if (terminal == null || !terminal.Users.TryGetValue((uint)enrollNumber, out user)) return false;
-            user.Header.accessGroupMask = 0x1000000;
+            user.Header.accessGroupMask = 4294967040 + (uint)userGroup;
             return true;
         }
 

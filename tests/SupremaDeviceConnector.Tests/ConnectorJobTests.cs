@@ -44,7 +44,7 @@ namespace SupremaDeviceConnector.Tests
             Assert.Equal(Terminals.Fingers(2, 20), Terminals.Templates(users[1]));
 
             DataRow rui = _connector.GetUserInfo(2).Rows[0];
-            Assert.Equal("2 Rui 1002", rui["EnrollNumber"] + " " + rui["Name"] + " " + rui["CardNumber"]);
+            Assert.Equal(users.Select(Terminals.Describe), new[] { _connector.GetUserInfo(1).Rows[0], rui }.Select(Terminals.Describe));
             Assert.Equal(Terminals.Fingers(2, 20), Terminals.Templates(rui));
             Assert.Null(_connector.GetUserInfo(99));
         }
@@ -75,7 +75,7 @@ namespace SupremaDeviceConnector.Tests
         public void TimeFirmwareAndDoorReachTheTerminal()
         {
             Assert.True(_connector.SetDeviceTime(2));
-            Assert.InRange(_terminal.Clock - Terminal.Seconds(DateTime.Now.AddHours(2)), -5, 5);
+            Assert.InRange(_terminal.Clock - Terminal.Seconds(DateTime.UtcNow.AddHours(2)), -5, 5);
             Assert.True(_connector.SetDeviceTime(-99));
             Assert.InRange(_terminal.Clock - Terminal.Seconds(DateTime.Now), -5, 5);
             Assert.Equal(Terminals.Firmware, _connector.FirmwareVersion());
@@ -130,7 +130,7 @@ namespace SupremaDeviceConnector.Tests
 
             Assert.True(_connector.SetCompleteUserInfo(1, "Ana", 1234, true, 1, 1001u, 1, Terminals.Fingers(1, 10), 11, null));
             Assert.True(_connector.SetUserGroup(1, "9", 9));
-            Assert.Equal(0x1000000u, _terminal.Users[1].Header.accessGroupMask);
+            Assert.Equal(0xFFFFFF09u, _terminal.Users[1].Header.accessGroupMask);
         }
     }
 }

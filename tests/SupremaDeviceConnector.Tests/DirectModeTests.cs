@@ -35,6 +35,15 @@ namespace SupremaDeviceConnector.Tests
         }
 
         [Fact]
+        public void FirmwareAndDoorFailOnceDisconnected()
+        {
+            Assert.True(_connector.Disconnect());
+            Assert.Equal(string.Empty, _connector.FirmwareVersion());
+            Assert.False(_connector.UnlockDoor(300, 1));
+            Assert.Equal(new[] { "Error getting firmware version", "Error unlocking door" }, _errors);
+        }
+
+        [Fact]
         public void MovementsAreReadPastOneReadsLimit()
         {
             for (int i = 0; i < 40000; i++)

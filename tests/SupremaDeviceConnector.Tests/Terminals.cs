@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using AccessUtils;
 using SupremaServer;
@@ -17,6 +18,16 @@ namespace SupremaDeviceConnector.Tests
         public const string Firmware = "1.5.2";
         public const int Port = 1471;
         private static int _lastAddress;
+
+        /// <summary>
+        /// The tests run with the PC at GMT+9, so that its local time and GMT differ
+        /// </summary>
+        [ModuleInitializer]
+        internal static void SetPcTimeZone()
+        {
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
+        }
 
         public static Terminal New()
         {
