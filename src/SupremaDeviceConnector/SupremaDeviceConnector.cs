@@ -58,7 +58,6 @@ namespace SupremaDeviceConnector
 
             if (numOfGroups != 0)
             {
-                IntPtr groupBuffer = Marshal.AllocHGlobal(numOfGroups * Marshal.SizeOf(typeof(BSSDK.BSAccessGroupEx)));
                 for (int index = 0; index < numOfGroups; index++)
                 {
                     BSSDK.BSAccessGroupEx group = (BSSDK.BSAccessGroupEx)Marshal.PtrToStructure(new IntPtr(groups.ToInt32() + index * Marshal.SizeOf(typeof(BSSDK.BSAccessGroupEx))), typeof(BSSDK.BSAccessGroupEx));
@@ -73,7 +72,6 @@ namespace SupremaDeviceConnector
                 {
                     CreateGroup(-1);
                 }
-                Marshal.FreeHGlobal(groupBuffer);
             }
             else
             {
@@ -98,7 +96,7 @@ namespace SupremaDeviceConnector
 
             IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(BSSDK.BSAccessGroupEx)));
             Marshal.StructureToPtr(accessGroup, ptr, true);
-            int result = BSSDK.BS_AddAccessGroupEx(_handle, ptr);
+            BSSDK.BS_AddAccessGroupEx(_handle, ptr);
             Marshal.FreeHGlobal(ptr);
         }
 
@@ -133,7 +131,6 @@ namespace SupremaDeviceConnector
         {
             try
             {
-                int result = 0;
                 // If control not init, connect sdk api
                 if (!_supremaInitSDK)
                 {
@@ -153,7 +150,7 @@ namespace SupremaDeviceConnector
                 }
 
                 // Network
-                result = BSSDK.BS_OpenSocket(_ip, _port, ref _handle);
+                int result = BSSDK.BS_OpenSocket(_ip, _port, ref _handle);
                 if (result != 0)
                 {
                     throw new Exception();
@@ -362,7 +359,6 @@ namespace SupremaDeviceConnector
             {
                 _lastError = DeviceConnections.DeviceConnection.LastError.FailedClearData;
                 _lastErrorString = GetStringFromLastError();
-                System.DateTime dtAux = System.DateTime.Now;
 
                 ErrorConnectingDevice(this, new DeviceConnections.DeviceConnErrorEventArgs(_idDevice, _name, _ip, System.DateTime.Now, _lastErrorString));
 
@@ -606,14 +602,12 @@ namespace SupremaDeviceConnector
         {
             try
             {
-                System.Data.DataTable dt = ReadUser((uint)dwEnrollNumber);
-                return dt;
+                return ReadUser((uint)dwEnrollNumber);
             }
-            catch (System.Exception ex)
+            catch
             {
                 _lastError = DeviceConnections.DeviceConnection.LastError.ErrorReadingUserInfo;
                 _lastErrorString = GetStringFromLastError();
-                System.DateTime dtAux = System.DateTime.Now;
                 ErrorConnectingDevice(this, new DeviceConnections.DeviceConnErrorEventArgs(_idDevice, _name, _ip, System.DateTime.Now, _lastErrorString));
 
                 return null;
@@ -636,7 +630,6 @@ namespace SupremaDeviceConnector
                 try
                 {
                     DataTable dtUserInfo = AccessUtils.AccessUtils.GenerateUserInformationTable();
-                    DataTable dtFingerTable = new DataTable();
 
                     int numUsers = 0;
                     int numTemplates = 0;
@@ -662,7 +655,7 @@ namespace SupremaDeviceConnector
                     for (int index = 0; index < numUsers; index++)
                     {
                         user[index] = (BSSDK.BSUserHdrEx)Marshal.PtrToStructure(new IntPtr(ptr.ToInt64() + (index * Marshal.SizeOf(typeof(BSSDK.BSUserHdrEx)))), typeof(BSSDK.BSUserHdrEx));
-                        dtFingerTable = GetUserTemplates(user[index].ID, user[index].numOfFinger);
+                        DataTable dtFingerTable = GetUserTemplates(user[index].ID, user[index].numOfFinger);
 
                         int privilege = 0;
 
@@ -858,17 +851,15 @@ namespace SupremaDeviceConnector
                 else
                 {
 
-                    string firmwareVersion = string.Empty;
                     IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(BSSDK.BSSysInfoConfig)));
-                    BSSDK.BSSysInfoConfig sys = new BSSDK.BSSysInfoConfig();
 
                     if (BSSDK.BS_ReadSysInfoConfig(_handle, ptr) != 0)
                     {
                         Marshal.FreeHGlobal(ptr);
                         throw new Exception();
                     }
-                    sys = (BSSDK.BSSysInfoConfig)Marshal.PtrToStructure(ptr, typeof(BSSDK.BSSysInfoConfig));
-                    firmwareVersion = System.Text.Encoding.ASCII.GetString(sys.firmwareVersion).TrimEnd('\0');
+                    BSSDK.BSSysInfoConfig sys = (BSSDK.BSSysInfoConfig)Marshal.PtrToStructure(ptr, typeof(BSSDK.BSSysInfoConfig));
+                    string firmwareVersion = System.Text.Encoding.ASCII.GetString(sys.firmwareVersion).TrimEnd('\0');
                     Marshal.FreeHGlobal(ptr);
 
                     return firmwareVersion;
@@ -1763,8 +1754,7 @@ namespace SupremaDeviceConnector
                     {
                         _supremaServer.startService();
                     }
-                    templates = _supremaServer.StartEnroll(_ip, userId, fingerID);
-                    return templates;
+                    return _supremaServer.StartEnroll(_ip, userId, fingerID);
                 }
                 else
                 {
@@ -2164,8 +2154,7 @@ namespace SupremaDeviceConnector
                 {
                     StopRealTimeReads();
                     System.Threading.Thread.Sleep(200);
-                    int result = 0;
-                    result = BSSDK.BS_DeleteTimeScheduleEx(_handle, timeZoneNumber);
+                    int result = BSSDK.BS_DeleteTimeScheduleEx(_handle, timeZoneNumber);
 
                     int[] holiday = new int[2];
                     BSSDK.BSTimeScheduleEx tz = new BSSDK.BSTimeScheduleEx();
@@ -2176,11 +2165,9 @@ namespace SupremaDeviceConnector
                     System.Buffer.BlockCopy(nameArray, 0, tz.name, 0, nameArray.Length);
                     tz.scheduleID = timeZoneNumber;
 
-                    DayScheduleBlock dsbTemp = new DayScheduleBlock();
-                    int actualDay = -1;
                     foreach (DayOfWeek dow in weekTimeZone.Keys)
                     {
-                        actualDay = (int)dow;
+                        int actualDay = (int)dow;
                         DayScheduleBlockCollection dsbcTemp = (DayScheduleBlockCollection)weekTimeZone[dow];
 
                         if (dsbcTemp.Count > 5)
@@ -2191,7 +2178,7 @@ namespace SupremaDeviceConnector
                         tz.timeCode[actualDay].codeElement = new BSSDK.BSTimeCodeElemEx[5];
                         for (int actualDayScheduleBlock = 0; actualDayScheduleBlock < dsbcTemp.Count; actualDayScheduleBlock++)
                         {
-                            dsbTemp = dsbcTemp[actualDayScheduleBlock];
+                            DayScheduleBlock dsbTemp = dsbcTemp[actualDayScheduleBlock];
                             tz.timeCode[actualDay].codeElement[actualDayScheduleBlock].startTime = (ushort)(dsbTemp.StartHour.Hour * 60 + dsbTemp.StartHour.Minute);
                             tz.timeCode[actualDay].codeElement[actualDayScheduleBlock].endTime = (ushort)(dsbTemp.StopHour.Hour * 60 + dsbTemp.StopHour.Minute);
                         }
