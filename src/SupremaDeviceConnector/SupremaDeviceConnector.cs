@@ -234,7 +234,7 @@ namespace SupremaDeviceConnector
                     throw new System.Exception();
                 }
             }
-            catch (Exception ex)
+            catch
             {
                 _lastError = DeviceConnections.DeviceConnection.LastError.ErrorClosingEthernet;
                 _lastErrorString = GetStringFromLastError();
@@ -697,7 +697,7 @@ namespace SupremaDeviceConnector
                     StartRealTimeReads();
                     return dtUserInfo;
                 }
-                catch (System.Exception ex)
+                catch
                 {
                     StartRealTimeReads();
                     _lastError = DeviceConnections.DeviceConnection.LastError.ErrorReadingAllUserInfo;
@@ -2463,7 +2463,7 @@ namespace SupremaDeviceConnector
 
                 throw new System.Exception();
             }
-            catch (Exception ex)
+            catch
             {
                 _lastError = LastError.ErrorConnectingDevice;
                 _lastErrorString = GetStringFromLastError();
@@ -2500,7 +2500,7 @@ namespace SupremaDeviceConnector
 
                 throw new System.Exception();
             }
-            catch (Exception ex)
+            catch
             {
                 _lastError = LastError.ErrorConnectingDevice;
                 _lastErrorString = GetStringFromLastError();
@@ -2529,7 +2529,7 @@ namespace SupremaDeviceConnector
 
                 throw new System.Exception();
             }
-            catch (Exception ex)
+            catch
             {
                 _lastError = LastError.ErrorConnectingDevice;
                 _lastErrorString = GetStringFromLastError();
@@ -2607,7 +2607,7 @@ namespace SupremaDeviceConnector
 
                 throw new System.Exception();
             }
-            catch (Exception ex)
+            catch
             {
                 _lastError = LastError.ErrorConnectingDevice;
                 _lastErrorString = GetStringFromLastError();
@@ -2629,7 +2629,7 @@ namespace SupremaDeviceConnector
 
                 throw new System.Exception();
             }
-            catch (Exception ex)
+            catch
             {
                 _lastError = LastError.ErrorConnectingDevice;
                 _lastErrorString = GetStringFromLastError();
@@ -2662,7 +2662,7 @@ namespace SupremaDeviceConnector
                 }
 
             }
-            catch (Exception ex)
+            catch
             {
                 _lastError = LastError.ErrorConnectingDevice;
                 _lastErrorString = GetStringFromLastError();
@@ -2696,7 +2696,7 @@ namespace SupremaDeviceConnector
 
 
             }
-            catch (Exception ex)
+            catch
             {
                 _lastError = LastError.ErrorConnectingDevice;
                 _lastErrorString = GetStringFromLastError();
@@ -2725,7 +2725,7 @@ namespace SupremaDeviceConnector
                 }
                 return true;
             }
-            catch (Exception ex)
+            catch
             {
                 _lastError = LastError.ErrorConnectingDevice;
                 _lastErrorString = GetStringFromLastError();
@@ -2759,7 +2759,7 @@ namespace SupremaDeviceConnector
 
                 throw new System.Exception();
             }
-            catch (Exception ex)
+            catch
             {
                 _lastError = LastError.ErrorConnectingDevice;
                 _lastErrorString = GetStringFromLastError();
@@ -2788,7 +2788,7 @@ namespace SupremaDeviceConnector
 
                 throw new System.Exception();
             }
-            catch (Exception ex)
+            catch
             {
                 _lastError = LastError.ErrorConnectingDevice;
                 _lastErrorString = GetStringFromLastError();
