@@ -479,7 +479,6 @@ namespace SupremaDeviceConnector
                     StopRealTimeReads();
                     System.Threading.Thread.Sleep(200);
 
-                    int result = 0;
                     BSSDK.BSUserHdrEx user = new BSSDK.BSUserHdrEx();
                     user.checksum = new ushort[5];
                     user.name = new byte[33];
@@ -504,14 +503,14 @@ namespace SupremaDeviceConnector
 
                     for (int actualFinger = 0; actualFinger < numberOfFingers; actualFinger++)
                     {
-                        result = 0;
-                        for (int I = actualFinger * TEMPLATE_SIZE * 2; I < (actualFinger + 1) * TEMPLATE_SIZE * 2; I++)
+                        int checksum = 0;
+                        for (int i = actualFinger * TEMPLATE_SIZE * 2; i < (actualFinger + 1) * TEMPLATE_SIZE * 2; i++)
                         {
-                            result = result + templates[I];
+                            checksum = checksum + templates[i];
 
                         }
 
-                        user.checksum[actualFinger] = (ushort)result;
+                        user.checksum[actualFinger] = (ushort)checksum;
                     }
 
                     user.ID = (uint)enrollNumber;
@@ -562,7 +561,7 @@ namespace SupremaDeviceConnector
 
                     IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(BSSDK.BSUserHdrEx)));
                     Marshal.StructureToPtr(user, ptr, true);
-                    result = BSSDK.BS_EnrollUserEx(_handle, ptr, templates);
+                    int result = BSSDK.BS_EnrollUserEx(_handle, ptr, templates);
                     Marshal.FreeHGlobal(ptr);
 
                     if ((result != 0)) { throw new Exception(); }
@@ -1217,10 +1216,10 @@ namespace SupremaDeviceConnector
 
                         if (rfid.Length > 1)
                         {
-                            uint rfiD = Convert.ToUInt32(rfid[0]);
+                            uint card = Convert.ToUInt32(rfid[0]);
                             int dataIndex = Convert.ToInt32(rfid[1]);
 
-                            RFIDCardVerify(this, new DeviceConnections.RFIDCardVerifyEventArgs(_idDevice, _name, _ip, rfiD, Convert.ToUInt32(dataIndex)));
+                            RFIDCardVerify(this, new DeviceConnections.RFIDCardVerifyEventArgs(_idDevice, _name, _ip, card, Convert.ToUInt32(dataIndex)));
 
                             return true;
                         }
@@ -2197,9 +2196,9 @@ namespace SupremaDeviceConnector
                     }
 
                     // Add group to time zone
-                    ArrayList arr = new ArrayList();
-                    arr.Add(timeZoneNumber);
-                    SetGroupTZ(timeZoneNumber, arr);
+                    ArrayList timeZoneIds = new ArrayList();
+                    timeZoneIds.Add(timeZoneNumber);
+                    SetGroupTZ(timeZoneNumber, timeZoneIds);
 
                     StartRealTimeReads();
                     return true;
