@@ -400,7 +400,7 @@ namespace SupremaDeviceConnector
                         deviceTime = deviceTime.AddHours(ValueAddInSummerTime);
                     }
 
-                    int seconds = (int)((deviceTime.Ticks - new System.DateTime(1970, 1, 1).Ticks) / 10000000L);
+                    int seconds = (int)((deviceTime.Ticks - new System.DateTime(1970, 1, 1).Ticks) / TimeSpan.TicksPerSecond);
                     int result = BSSDK.BS_SetTime(_handle, seconds);
 
                     if (result != 0) { throw new System.Exception(); }
@@ -944,7 +944,7 @@ namespace SupremaDeviceConnector
                     {
                         BSSDK.BSLogRecord log = (BSSDK.BSLogRecord)Marshal.PtrToStructure(new IntPtr(logRecords.ToInt64() + i * Marshal.SizeOf(typeof(BSSDK.BSLogRecord))), typeof(BSSDK.BSLogRecord));
 
-                        if (log.userID > 0 && log.userID < 2147483647)
+                        if (log.userID > 0 && log.userID < int.MaxValue)
                         {
                             System.DateTime dateTimeMove = new System.DateTime(1970, 1, 1).AddSeconds(log.eventTime);
                             if (AddHoursInDaylightSavings != 0 && System.TimeZoneInfo.Local.IsDaylightSavingTime(dateTimeMove))
@@ -2160,7 +2160,7 @@ namespace SupremaDeviceConnector
                     tz.holiday = holiday;
                     tz.name = new byte[30];
                     tz.timeCode = new BSSDK.BSTimeCodeEx[9];
-                    byte[] nameArray = System.Text.Encoding.Default.GetBytes("AccessTZ_" + timeZoneNumber);
+                    byte[] nameArray = System.Text.Encoding.Default.GetBytes(ACCESS_TZ_NAME + "_" + timeZoneNumber);
                     System.Buffer.BlockCopy(nameArray, 0, tz.name, 0, nameArray.Length);
                     tz.scheduleID = timeZoneNumber;
 
@@ -2381,11 +2381,11 @@ namespace SupremaDeviceConnector
 
                     BSSDK.BSAccessGroupEx accessGroupAdd = new BSSDK.BSAccessGroupEx();
                     accessGroupAdd.groupID = groupId;
-                    accessGroupAdd.name = System.Text.Encoding.Unicode.GetBytes("AccessGroup_" + groupId);
+                    accessGroupAdd.name = System.Text.Encoding.Unicode.GetBytes(ACCESS_GROUP_NAME + "_" + groupId);
                     accessGroupAdd.numOfReader = 1;
                     accessGroupAdd.readerID = new uint[32];
                     accessGroupAdd.scheduleID = new int[32];
-                    accessGroupAdd.readerID[0] = (uint)_serialNumber;
+                    accessGroupAdd.readerID[0] = _serialNumber;
 
                     for (int i = 0; i < timeZoneIds.Count; i++)
                     {

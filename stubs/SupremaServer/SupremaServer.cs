@@ -244,7 +244,7 @@ namespace SupremaServer
             DataTable dt = AccessUtils.AccessUtils.GenerateGeneralLogTable();
             foreach (BSSDK.BSLogRecord log in terminal.Log)
             {
-                if (log.userID > 0 && log.userID < 2147483647)
+                if (log.userID > 0 && log.userID < int.MaxValue)
                 {
                     DateTime dateTimeMove = new DateTime(1970, 1, 1).AddSeconds(log.eventTime);
                     if (addHoursInDaylightSavings != 0 && TimeZoneInfo.Local.IsDaylightSavingTime(dateTimeMove))
