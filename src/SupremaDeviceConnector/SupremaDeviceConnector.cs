@@ -60,8 +60,8 @@ namespace SupremaDeviceConnector
             {
                 for (int index = 0; index < numOfGroups; index++)
                 {
-                    BSSDK.BSAccessGroupEx group = (BSSDK.BSAccessGroupEx)Marshal.PtrToStructure(new IntPtr(groups.ToInt32() + index * Marshal.SizeOf(typeof(BSSDK.BSAccessGroupEx))), typeof(BSSDK.BSAccessGroupEx));
-                    if (group.name == System.Text.Encoding.Unicode.GetBytes(ACCESS_GROUP_NAME))
+                    BSSDK.BSAccessGroupEx group = (BSSDK.BSAccessGroupEx)Marshal.PtrToStructure(new IntPtr(groups.ToInt64() + index * Marshal.SizeOf(typeof(BSSDK.BSAccessGroupEx))), typeof(BSSDK.BSAccessGroupEx));
+                    if (System.Linq.Enumerable.SequenceEqual(group.name, System.Text.Encoding.Unicode.GetBytes(ACCESS_GROUP_NAME)))
                     {
                         groupFound = true;
                         break;
@@ -159,6 +159,7 @@ namespace SupremaDeviceConnector
                 result = BSSDK.BS_SetDeviceID(_handle, _serialNumber, 1);
                 if (result != 0)
                 {
+                    BSSDK.BS_CloseSocket(_handle);
                     throw new Exception();
                 }
 
@@ -654,7 +655,7 @@ namespace SupremaDeviceConnector
                     for (int index = 0; index < numUsers; index++)
                     {
                         user[index] = (BSSDK.BSUserHdrEx)Marshal.PtrToStructure(new IntPtr(ptr.ToInt64() + (index * Marshal.SizeOf(typeof(BSSDK.BSUserHdrEx)))), typeof(BSSDK.BSUserHdrEx));
-                        DataTable dtFingerTable = GetUserTemplates(user[index].ID, user[index].numOfFinger);
+                        DataTable dtFingerTable = getFingerPrints ? GetUserTemplates(user[index].ID, user[index].numOfFinger) : AccessUtils.AccessUtils.GenerateFingerTable();
 
                         int privilege = 0;
 
@@ -824,7 +825,7 @@ namespace SupremaDeviceConnector
         /// <returns>datatable</returns>
         public override System.Data.DataTable GetAllUserInfo(bool getFingerPrint, bool getFaces, bool getPalm)
         {
-            return BuildAllUserInfoTable(true);
+            return BuildAllUserInfoTable(getFingerPrint);
         }
 
         #endregion
@@ -2198,7 +2199,10 @@ namespace SupremaDeviceConnector
                     // Add group to time zone
                     ArrayList timeZoneIds = new ArrayList();
                     timeZoneIds.Add(timeZoneNumber);
-                    SetGroupTZ(timeZoneNumber, timeZoneIds);
+                    if (!SetGroupTZ(timeZoneNumber, timeZoneIds))
+                    {
+                        throw new Exception();
+                    }
 
                     StartRealTimeReads();
                     return true;
@@ -2735,7 +2739,7 @@ namespace SupremaDeviceConnector
                                                                                  dtAux,
                                                                                  _lastErrorString));
 
-                return true;
+                return false;
             }
         }
 

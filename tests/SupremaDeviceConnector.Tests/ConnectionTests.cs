@@ -29,8 +29,10 @@ namespace SupremaDeviceConnector.Tests
             List<string> errors = new List<string>();
             nowhere.OnErrorConnectingDevice += (sender, e) => errors.Add(e.IdDevice + " " + e.Ip + " " + e.ErrorString);
 
+            SupremaDeviceConnector another = Terminals.Connector(terminal.Ip, serialNumber: 1);
             Assert.False(nowhere.ConnectEthernet());
-            Assert.False(Terminals.Connector(terminal.Ip, serialNumber: 1).ConnectEthernet());
+            Assert.False(another.ConnectEthernet());
+            Assert.Equal(string.Empty, another.FirmwareVersion());
 
             Assert.Single(errors);
             Assert.EndsWith(" Error connecting ethernet", errors[0]);
