@@ -42,8 +42,9 @@ namespace SupremaDeviceConnector.Tests
             Assert.Equal(new[] { "1 Ana 1234 1 True 1001 11", "2 Rui  0 False 1002 12" }, users.Select(Terminals.Describe));
             Assert.Equal(Terminals.Fingers(2, 10), Terminals.Templates(users[0]));
             Assert.Equal(Terminals.Fingers(2, 20), Terminals.Templates(users[1]));
-            Assert.Equal(users.Select(Terminals.Describe), _connector.GetAllUserInfo(false, false, false).Select("", "EnrollNumber").Select(Terminals.Describe));
-            Assert.Empty(_connector.GetAllUserInfo(false, false, false).Rows.Cast<DataRow>().SelectMany(Terminals.Templates));
+            DataRow[] withoutFingers = _connector.GetAllUserInfo(false, false, false).Select("", "EnrollNumber");
+            Assert.Equal(users.Select(Terminals.Describe), withoutFingers.Select(Terminals.Describe));
+            Assert.Empty(withoutFingers.SelectMany(Terminals.Templates));
 
             DataRow rui = _connector.GetUserInfo(2).Rows[0];
             Assert.Equal(users.Select(Terminals.Describe), new[] { _connector.GetUserInfo(1).Rows[0], rui }.Select(Terminals.Describe));
